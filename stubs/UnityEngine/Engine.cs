@@ -33,6 +33,7 @@ namespace UnityEngine
             requestedScene = null;
             Time.time = Time.deltaTime = 0f;
             Input.Reset();
+            Physics2D.Reset();
             Application.QuitRequested = false;
         }
 
@@ -56,10 +57,13 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             RunStarts();
+            Physics2D.Step(deltaTime);
             foreach (var script in Scripts().Where(s => s.started && s.enabled && s.gameObject.activeInHierarchy))
             {
                 if (!script.destroyed) Invoke(script, "Update");
             }
+            foreach (var animator in Active<Animator>()) animator.Advance(deltaTime);
+            foreach (var source in Active<AudioSource>()) source.Advance(deltaTime);
             foreach (var (target, _) in destroys.Where(d => d.due <= Time.time).ToArray())
             {
                 if (target is GameObject go) DestroyNow(go);
@@ -70,6 +74,8 @@ namespace UnityEngine
             Input.EndFrame();
             if (requestedScene != null) LoadScene(requestedScene);
         }
+
+        static T[] Active<T>() where T : Behaviour => components.OfType<T>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
 
         static MonoBehaviour[] Scripts() => components.OfType<MonoBehaviour>().ToArray();
 
@@ -142,6 +148,10 @@ namespace UnityEngine
             if (parameters.Length == 1)
             {
                 var parameterType = parameters[0].ParameterType;
+                if (argument is AnimationEvent e && parameterType != typeof(AnimationEvent))
+                {
+                    argument = parameterType == typeof(float) ? e.floatParameter : parameterType == typeof(string) ? e.stringParameter : e.intParameter;
+                }
                 arguments = new[] { parameterType.IsEnum && argument is int i ? Enum.ToObject(parameterType, i) : argument };
             }
             try

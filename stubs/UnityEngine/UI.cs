@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the UI components that the scripts look up. Nothing is drawn.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.UI
 {
@@ -21,6 +22,19 @@ namespace UnityEngine.UI
     public class Button : Behaviour
     {
         public bool interactable { get; set; } = true;
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+
+        public class ButtonClickedEvent
+        {
+            readonly List<Action> listeners = new List<Action>();
+
+            public void AddListener(Action call) => listeners.Add(call);
+
+            public void Invoke()
+            {
+                foreach (var call in listeners.ToArray()) call();
+            }
+        }
     }
 
     public class InputField : Behaviour
@@ -29,5 +43,12 @@ namespace UnityEngine.UI
 
         public string text { get; set; } = "";
         public OnValidateInput onValidateInput;
+
+        /// <summary>Types one character: it goes through onValidateInput, and '\0' drops it.</summary>
+        public void Append(char input)
+        {
+            if (onValidateInput != null) input = onValidateInput(text, text.Length, input);
+            if (input != '\0') text += input;
+        }
     }
 }
