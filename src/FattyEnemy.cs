@@ -33,8 +33,7 @@ public class FattyEnemy : Enemy
     {
         if (IsAlive())
         {
-            // Only three states are handled, so a FattyEnemy in Newborn or FlyingOutOfScreen does
-            // not move by this code.
+            // Newborn is not handled, so a FattyEnemy in that state does not move by this code.
             switch (currentState)
             {                
                 case EnemyState.Attacking:
@@ -45,7 +44,10 @@ public class FattyEnemy : Enemy
                     break;
                 case EnemyState.SittingOnTree:
                     UpdateSittingOnTreeState();
-                    break;                
+                    break;
+                case EnemyState.FlyingOutOfScreen:
+                    UpdateFlyingOutOfScreenState();
+                    break;
             }
         }
         else

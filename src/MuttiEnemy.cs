@@ -37,6 +37,10 @@ public class MuttiEnemy : Enemy {
 			case Enemy.EnemyState.SittingOnTree:
 				this.UpdateSittingOnTreeState();
 				break;
+				
+			case Enemy.EnemyState.FlyingOutOfScreen:
+				this.UpdateFlyingOutOfScreenState();
+				break;
 			}
 		} else { // Corpse
 			// Time left before the corpse is removed; during the last half second alpha fades from
