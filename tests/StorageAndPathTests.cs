@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -51,5 +52,16 @@ public class StorageAndPathTests
         }
         // Around the wall, not through it: 6 steps across plus 3 up and 3 down.
         Assert.Equal(13 + 1, path.Count);
+    }
+
+    [Fact]
+    public void UnreachableGoalEndsTheWalkOnTheNearSideThenTheTarget()
+    {
+        var wall = new Rect(new Vector2(-0.5f, -5f), new Vector2(1f, 10f));
+        var path = GridWithObstacle(wall).FindPath(new Vector2(-3f, 0f), new Vector2(3f, 0f));
+
+        Assert.Equal(new Vector2(-3f, 0f), path[0]);
+        Assert.Equal(new Vector2(3f, 0f), path[path.Count - 1]);
+        Assert.All(path.Take(path.Count - 1), p => Assert.True(p.x < 0f));
     }
 }
