@@ -44,8 +44,8 @@ public static class Scenes
             int player = i;
             Click("btn_set_control_keyboard_" + i, canvas).onClick.AddListener(() => SetControl(menu, player, true));
             Click("btn_set_control_gamepad_" + i, canvas).onClick.AddListener(() => SetControl(menu, player, false));
-            Ui<Image>("control_keyboard_" + i, canvas);
-            Ui<Image>("control_gamepad_" + i, canvas);
+            Label("label_keyboard_" + i, Ui<Image>("control_keyboard_" + i, canvas).transform, "player " + (i + 1) + ": keyboard");
+            Label("label_gamepad_" + i, Ui<Image>("control_gamepad_" + i, canvas).transform, "player " + (i + 1) + ": gamepad");
         }
         Label("high_scores_names", canvas, "");
         Label("high_scores_numbers", canvas, "");
@@ -81,8 +81,8 @@ public static class Scenes
         prefabs.SetActive(false);
         var p = prefabs.transform;
         var flame = FlamePrefab(p);
-        var basic = EnemyPrefab<BasicEnemy>("enemy_basic", p, 3f, 100, flame);
-        var fatty = EnemyPrefab<FattyEnemy>("enemy_fatty", p, 6f, 300, flame,
+        var basic = EnemyPrefab<BasicEnemy>("enemy_basic", p, 3f, 100);
+        var fatty = EnemyPrefab<FattyEnemy>("enemy_fatty", p, 6f, 300,
             new[] { "Right", "Left", "Up", "Down" }.Select(d => new AnimationClip("Punch_" + d, 0.6f, false, Event("OnPunch", 0.3f), Event("OnPunchAnimationFinished", 0.6f))).ToArray());
         fatty.cameraShakeAmplitudePercentage = 50f;
         fatty.cameraShakeDuration = 0.5f;
@@ -91,7 +91,7 @@ public static class Scenes
         fatty.minimumDelayBetweenPunches = 2f;
         fatty.distanceFromPlayerToTriggerPunching = 1.2f;
         fatty.punchSfx = new[] { Sound("punch", 0.3f) };
-        var mutti = EnemyPrefab<MuttiEnemy>("enemy_mutti", p, 4f, 500, flame,
+        var mutti = EnemyPrefab<MuttiEnemy>("enemy_mutti", p, 4f, 500,
             new AnimationClip("Spawning", 1f, false, Event("OnSpawn", 0.5f), Event("OnSpawningAnimationFinished", 1f)));
         mutti.spawnSfx = new[] { Sound("spawn", 0.5f) };
         mutti.enemyToSpawn = basic.gameObject;
@@ -290,7 +290,7 @@ public static class Scenes
         logic.scoreCounterAnimationDuration = 1f;
     }
 
-    static T EnemyPrefab<T>(string name, Transform parent, float health, int score, GameObject flame, params AnimationClip[] extraClips) where T : Enemy
+    static T EnemyPrefab<T>(string name, Transform parent, float health, int score, params AnimationClip[] extraClips) where T : Enemy
     {
         var go = Obj(name, parent, 0f, 0f, "Enemy");
         Sprite(go, 0.6f, 0.8f);

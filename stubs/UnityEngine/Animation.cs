@@ -12,9 +12,9 @@ namespace UnityEngine
     /// <summary>A state of a controller: its name, length, looping and events.</summary>
     public class AnimationClip : Object
     {
-        public float length;
-        public bool isLooping;
-        public AnimationEvent[] events;
+        internal readonly float length;
+        internal readonly bool isLooping;
+        internal readonly AnimationEvent[] events;
 
         public AnimationClip(string name, float length, bool isLooping, params AnimationEvent[] events)
         {

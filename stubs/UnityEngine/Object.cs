@@ -34,7 +34,6 @@ namespace UnityEngine
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => instanceId;
 
-        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false, default, default);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Clone(original, parent, true, position, rotation);
@@ -66,7 +65,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Transform parent)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, activeSelf = source.activeSelf };
+            var copy = new GameObject(source.name) { tag = source.tag, activeSelfValue = source.activeSelfValue };
             var t = copy.transform;
             t.SetParent(parent, false);
             t.localPosition = source.transform.localPosition;
@@ -118,7 +117,6 @@ namespace UnityEngine
             foreach (var type in componentTypes) AddComponent(type);
         }
 
-        public bool activeSelf { get => activeSelfValue; internal set => activeSelfValue = value; }
         public bool activeInHierarchy => !destroyed && activeSelfValue && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
@@ -139,7 +137,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             var component = Attach((Component)Activator.CreateInstance(type, true));
             if (component is MonoBehaviour) Engine.Awaken(this);
@@ -184,7 +182,7 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public string tag => gameObject.tag;
 
         public bool CompareTag(string t) => gameObject.CompareTag(t);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -232,11 +230,11 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        internal Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
-        public Transform root => parentTransform is null ? this : parentTransform.root;
+        internal Transform root => parentTransform is null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
@@ -262,7 +260,7 @@ namespace UnityEngine
             set => localRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
-        public void SetParent(Transform newParent, bool worldPositionStays = true)
+        internal void SetParent(Transform newParent, bool worldPositionStays = true)
         {
             var worldPosition = position;
             var worldRotation = rotation;

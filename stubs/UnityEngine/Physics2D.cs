@@ -47,7 +47,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public GameObject gameObject { get; internal set; }
-        public Collider2D collider { get; internal set; }
     }
 
     internal static class Physics2D
@@ -106,7 +105,7 @@ namespace UnityEngine
         static void Deliver(Collider2D to, Collider2D other, bool trigger, string message)
         {
             if (to.gameObject.destroyed) return;
-            object argument = trigger ? other : new Collision2D { gameObject = other.gameObject, collider = other };
+            object argument = trigger ? other : new Collision2D { gameObject = other.gameObject };
             Engine.SendMessage(to.gameObject, message, argument);
         }
     }
