@@ -220,4 +220,22 @@ public class RuleTests
         Assert.Equal("Idle", Play.State(barrel));
         Assert.Equal(1f, barrel.GetComponent<Animator>().speed);
     }
+
+    [Fact]
+    public void FattyPunchesABarrelItTouchesWithNoPlayerNear()
+    {
+        Play.Game();
+        Play.Until(() => Play.All<FattyEnemy>().Length == 1);
+        var fatty = Play.All<FattyEnemy>()[0];
+        var barrel = Play.All<Barrel>()[0];
+        Play.Place(P(0), 8f, 8f);
+        Play.Place(P(1), 8f, 8f);
+        Host.Wait(Host.FrameTime);
+        Assert.DoesNotContain("Punch", Play.State(fatty));
+        Play.Place(barrel, fatty.transform.position.x + 0.5f, fatty.transform.position.y);
+
+        Play.Until(() => Play.Find<MainCamera>("MainCamera").IsShaking, 1f);
+        Assert.StartsWith("Punch_", Play.State(fatty));
+        Assert.True(barrel.GetComponent<Rigidbody2D>().velocity.x > 0.5f);
+    }
 }
