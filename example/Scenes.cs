@@ -62,7 +62,6 @@ public static class Scenes
     {
         var logic = Obj("GameOverLogic").AddComponent<GameOverLogic>();
         var canvas = Obj("Canvas").transform;
-        Label("text_score", canvas, "score");
         Label("text_score_number", canvas, "");
         var banner = Obj("NewHighScore", canvas).transform;
         Label("text_new_high_score", banner, "new high score!");

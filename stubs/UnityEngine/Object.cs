@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, NotEditable = 8 }
+    public enum HideFlags { NotEditable = 8 }
 
     public class Object
     {
