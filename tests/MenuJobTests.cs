@@ -66,7 +66,9 @@ public class MenuJobTests
     [Fact]
     public void StartStopsTheMenuMusicAndLoadsTheGameAndEscQuits()
     {
-        Play.Menu();
+        // The click comes in the frame after the menu loads: its Start has run and started the music.
+        Play.Boot();
+        Host.Execute("key Escape");
         var music = Play.Find<BackgroundMusic>("BackgroundMusic");
         Assert.True(music.IsMusicPlaying());
 

@@ -19,7 +19,6 @@ static class Play
         Boot();
         if (joysticks.Length > 0) Host.Execute("joysticks " + string.Join(" ", joysticks));
         Host.Execute("key Escape");
-        Host.Wait(Host.FrameTime);
     }
 
     public static void Game(int seed = 1)

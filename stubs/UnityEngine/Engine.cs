@@ -37,7 +37,7 @@ namespace UnityEngine
             Application.QuitRequested = false;
         }
 
-        /// <summary>Destroys every object not kept by DontDestroyOnLoad, builds the named scene, then awakens it.</summary>
+        /// <summary>Destroys every object not kept by DontDestroyOnLoad, builds the named scene, then awakens and starts it.</summary>
         public static void LoadScene(string name)
         {
             requestedScene = null;
@@ -47,6 +47,7 @@ namespace UnityEngine
             try { SceneBuilder(name); }
             finally { suspendAwake--; }
             foreach (var go in objects.Where(o => o.transform.parent is null).ToArray()) Awaken(go);
+            RunStarts();
         }
 
         internal static void RequestScene(string name) { requestedScene = name; }
