@@ -195,8 +195,8 @@ public static class Scenes
         Box(Obj("climbing_end", tree.transform, x, y + 0.5f), 0.8f, 1f, true).gameObject.AddComponent<ClimbingEnd>();
         var bar = Obj("hp_bar", tree.transform, x, y + 1.6f);
         Sprite(bar, 1f, 0.2f);
-        Obj("separators", bar.transform);
-        Obj("fillers", bar.transform);
+        Obj("separators", bar.transform, x, y + 1.6f);
+        Obj("fillers", bar.transform, x, y + 1.6f);
         var hpBar = bar.AddComponent<TreeHPBar>();
         hpBar.separatorSprite = UnityEngine.Sprite.Create(1f / 32f, 0.2f);
         hpBar.fillerSprite = UnityEngine.Sprite.Create(1f / 32f, 0.2f);

@@ -292,6 +292,16 @@ public class GameJobTests
         var bar = GameObject.Find("tree_1").transform.Find("hp_bar");
         Assert.Equal(2, bar.Find("separators").childCount);
         Assert.Equal(3, bar.Find("fillers").childCount);
+        foreach (var tree in GameObject.FindGameObjectsWithTag("Tree"))
+        {
+            // Each tree's separators and fillers lie on its own bar, 1 unit wide above it.
+            var own = tree.transform.Find("hp_bar");
+            foreach (Transform piece in own.Find("separators").Cast<Transform>().Concat(own.Find("fillers").Cast<Transform>()))
+            {
+                Assert.InRange(piece.position.x, own.position.x - 0.51f, own.position.x + 0.51f);
+                Assert.Equal(own.position.y, piece.position.y, 3);
+            }
+        }
 
         var camera = Play.Find<MainCamera>("MainCamera");
         camera.MoveTo(new Vector2(2f, 0f), 1f);
