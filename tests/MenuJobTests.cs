@@ -88,7 +88,6 @@ public class MenuJobTests
         Play.Game();
         Host.Execute("key Escape");
         Assert.Equal("MainMenu", Host.Scene);
-        Host.Wait(Host.FrameTime);
         Assert.True(Play.Find<BackgroundMusic>("BackgroundMusic").IsMusicPlaying());
     }
 
@@ -99,7 +98,6 @@ public class MenuJobTests
         StaticData.lastSessionScore = 450;
         Play.Boot();
         Engine.LoadScene("GameOver");
-        Host.Wait(Host.FrameTime);
 
         Assert.Equal("00000450", Play.Find<Text>("text_score_number").text);
         Assert.Null(GameObject.Find("NewHighScore"));

@@ -82,7 +82,6 @@ public class RuleTests
         StaticData.playerControlProfiles[1] = ControlProfiles.Joystick0;
         Host.Execute("joysticks pad_a pad_b");
         Host.Execute("key Escape");
-        Host.Wait(Host.FrameTime);
         Assert.Equal(new[] { ControlProfiles.Joystick0, ControlProfiles.Joystick1 }, StaticData.playerControlProfiles);
     }
 
@@ -92,7 +91,6 @@ public class RuleTests
         StaticData.lastSessionScore = score;
         Play.Boot();
         Engine.LoadScene("GameOver");
-        Host.Wait(Host.FrameTime);
         return StaticData.highScores.entries;
     }
 
