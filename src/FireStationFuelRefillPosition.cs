@@ -46,7 +46,8 @@ public class FireStationFuelRefillPosition : MonoBehaviour
 
     private void OnTriggerStay2D(Collider2D collision)
     {
-        if (currentUser != null)
+        // Called once for each collider inside, so only the claimant's own one refills.
+        if (currentUser != null && collision.gameObject == currentUser.gameObject)
         {
             // Called in the physics step, so deltaTime is the fixed step; 10 per second at 0.02 s
             // adds 0.2 per call.

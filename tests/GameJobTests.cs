@@ -110,6 +110,12 @@ public class GameJobTests
         Host.Wait(0.5f);
         Assert.InRange(gun.FuelAmount, 18f, 21f);
         Assert.False(indicator.enabled);
+
+        // A second player on the spot doesn't refill the claimant twice.
+        float before = gun.FuelAmount;
+        Play.Place(P(1), -4f, 4f);
+        Host.Wait(0.1f);
+        Assert.InRange(gun.FuelAmount - before, 3.5f, 4.5f);
     }
 
     [Fact]
