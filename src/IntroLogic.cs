@@ -98,5 +98,7 @@ public class IntroLogic : MonoBehaviour {
 	public void GoToMainMenu()
 	{
 		SceneManager.LoadSceneAsync("MainMenu");
+		// The load takes some frames; Update stops here so that it is asked for only once.
+		enabled = false;
 	}
 }
