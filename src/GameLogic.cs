@@ -131,6 +131,8 @@ public class GameLogic : MonoBehaviour
 	{
 		StaticData.lastSessionScore = currentScore;
 		SceneManager.LoadSceneAsync("GameOver");
+		// The load takes some frames; Update and the waves stop here so that it is asked for only once.
+		enabled = false;
 	}
 
 	void StartFirstWave()
