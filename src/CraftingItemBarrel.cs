@@ -111,8 +111,8 @@ public class CraftingItemBarrel : CraftingItemBase
         // Positions
         startPosition = slotBG.position;
         transform.position = startPosition;
-        Bounds deliveredTrapArea = craftedBarrelsArea.GetComponent<BoxCollider2D>().bounds;
-        targetPosition = new Vector3(UnityEngine.Random.Range(deliveredTrapArea.min.x, deliveredTrapArea.max.x), UnityEngine.Random.Range(deliveredTrapArea.min.y, deliveredTrapArea.max.y));
+        Bounds deliveredBarrelArea = craftedBarrelsArea.GetComponent<BoxCollider2D>().bounds;
+        targetPosition = new Vector3(UnityEngine.Random.Range(deliveredBarrelArea.min.x, deliveredBarrelArea.max.x), UnityEngine.Random.Range(deliveredBarrelArea.min.y, deliveredBarrelArea.max.y));
 
         PlayCraftingDoneSfx();
     }

@@ -80,11 +80,11 @@ public abstract class Enemy : DynamicGameObjectBase
         nextRandomSfxTimestamp = Time.time + UnityEngine.Random.Range(minDelayBeforeRandomSfx, maxDelayBeforeRandomSfx);
 
         currentHealth = maxHealth;
-        var a = GetComponent<Animator>();
+        var animator = GetComponent<Animator>();
         // animationControllers must hold at least one entry, since Range(0, 0) yields 0 and
         // indexing an empty array throws.
         var index = UnityEngine.Random.Range(0, animationControllers.Length);
-        a.runtimeAnimatorController = animationControllers[index];
+        animator.runtimeAnimatorController = animationControllers[index];
     }
 
     protected override void UpdateInternal()
@@ -112,25 +112,23 @@ public abstract class Enemy : DynamicGameObjectBase
         }
         else
         {
-            // Despite its name, this is the time left until the corpse is removed, counting down
-            // to zero.
-            float timeSinceDead = (deathTimestamp + removeCorpseAfter) - Time.time;
+            float corpseTimeLeft = (deathTimestamp + removeCorpseAfter) - Time.time;
 
             // Despawn corpse
-            if (timeSinceDead <= 0f)
+            if (corpseTimeLeft <= 0f)
             {
                 Destroy(gameObject);
                 return;
             }
 
             // Corpse fade-out animation
-            else if (timeSinceDead <= 0.5f)
+            else if (corpseTimeLeft <= 0.5f)
             {
                 var sr = GetComponent<SpriteRenderer>();
 
                 // Alpha is twice the remaining time, so the corpse fades over the last half
                 // second: 0.5 s left gives 1, 0.25 s gives 0.5.
-                sr.color = new Color(1f, 1f, 1f, timeSinceDead * 2f);
+                sr.color = new Color(1f, 1f, 1f, corpseTimeLeft * 2f);
             }
         }
     }
@@ -513,16 +511,16 @@ public abstract class Enemy : DynamicGameObjectBase
         GetComponent<BoxCollider2D>().enabled = false;
 
         // Generate random end position
-        float radAngle = (UnityEngine.Random.Range(0, 8) * 20 + 20);
+        float angleDegrees = (UnityEngine.Random.Range(0, 8) * 20 + 20);
         
         // The distance is 0.25, 0.75 or 1.25 units.
         float distance = (UnityEngine.Random.Range(0, 3) / 2f + 0.25f);
 
-        targetPositions[0] = transform.position + new Vector3(Mathf.Cos(Mathf.Deg2Rad * radAngle), Mathf.Sin(Mathf.Deg2Rad * radAngle), 0f) * distance;
+        targetPositions[0] = transform.position + new Vector3(Mathf.Cos(Mathf.Deg2Rad * angleDegrees), Mathf.Sin(Mathf.Deg2Rad * angleDegrees), 0f) * distance;
 
         // Rotates the sprite so its up axis points along the chosen angle, e.g. 90 degrees gives
         // no rotation.
-        transform.rotation = Quaternion.AngleAxis(radAngle - 90, new Vector3(0f, 0f, 1f));
+        transform.rotation = Quaternion.AngleAxis(angleDegrees - 90, new Vector3(0f, 0f, 1f));
     }
 
     /// <summary>

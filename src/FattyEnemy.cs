@@ -52,21 +52,21 @@ public class FattyEnemy : Enemy
         }
         else
         {
-            float timeSinceDead = (deathTimestamp + removeCorpseAfter) - Time.time;
+            float corpseTimeLeft = (deathTimestamp + removeCorpseAfter) - Time.time;
 
             // Despawn corpse
-            if (timeSinceDead <= 0f)
+            if (corpseTimeLeft <= 0f)
             {
                 Destroy(gameObject);
                 return;
             }
 
             // Corpse fade-out animation
-            else if (timeSinceDead <= 0.5f)
+            else if (corpseTimeLeft <= 0.5f)
             {
                 var sr = GetComponent<SpriteRenderer>();
 
-                sr.color = new Color(1f, 1f, 1f, timeSinceDead * 2f);
+                sr.color = new Color(1f, 1f, 1f, corpseTimeLeft * 2f);
             }
         }
     }

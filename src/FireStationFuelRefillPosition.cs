@@ -34,11 +34,11 @@ public class FireStationFuelRefillPosition : MonoBehaviour
     {
         if (currentUser != null && collision.gameObject.CompareTag("Player"))
         {
-            Player whomst = collision.gameObject.GetComponent<Player>();
+            Player leavingPlayer = collision.gameObject.GetComponent<Player>();
             // Only the claimant frees the spot; other players leaving change nothing.
-            if (currentUser == whomst)
+            if (currentUser == leavingPlayer)
             {
-                Debug.Log($"FireStationFuelRefillPoint left by player {whomst.PlayerIndex}");
+                Debug.Log($"FireStationFuelRefillPoint left by player {leavingPlayer.PlayerIndex}");
                 currentUser = null;
             }
         }

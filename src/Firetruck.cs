@@ -38,14 +38,14 @@ public class Firetruck : CraftingItemBase
 		gameLogic = GameObject.Find("GameLogic").GetComponent<GameLogic>();
 
 		var trees = gameLogic.GetTrees();
-		var lowestHP = 0;
+		var lowestHPIndex = 0;
 		// Linear scan for the lowest HP; starting at index 0 means ties go to the earliest tree,
 		// and an empty tree array throws here.
 		for (var i = 1; i < trees.Length; ++i)
 		{
-			if (trees[i].HP < trees[lowestHP].HP) lowestHP = i;
+			if (trees[i].HP < trees[lowestHPIndex].HP) lowestHPIndex = i;
 		}
-		targetTree = trees[lowestHP];
+		targetTree = trees[lowestHPIndex];
 		// Trees left of the world origin are approached from the right, so the truck drives right
 		// to left.
 		fromRightToLeft = targetTree.transform.position.x < 0f;

@@ -55,12 +55,12 @@ public class GameLogic : MonoBehaviour
 		enemyContainer = GameObject.Find("Enemies");
 		barrelContainer = GameObject.Find("Barrels");
 
-		var global = FindObjectsOfType<Player>();
+		var foundPlayers = FindObjectsOfType<Player>();
 		// Fills at most two player slots; a third Player in the scene would overflow the fixed
 		// array, and fewer than two leaves nulls that later loops dereference.
-		for (var i = 0; i < global.Length; i ++)
+		for (var i = 0; i < foundPlayers.Length; i ++)
 		{
-			players[i] = global[i];
+			players[i] = foundPlayers[i];
 		}
 
 		enemySpawnPoints = GameObject.FindGameObjectsWithTag("EnemySpawnPoint").Select(item => (Vector2)item.transform.position).ToArray();
@@ -264,18 +264,17 @@ public class GameLogic : MonoBehaviour
 
 	void UpdateCraftingSlotArrows()
     {
-		// Despite its name, this is true only when no player is crafting; arrows show while all
-		// crafting slots are idle.
-		var anyCrafterCrafting = true;
+		// Arrows show while all crafting slots are idle.
+		var noPlayerCrafting = true;
 		for (var i = 0; i < players.Length; ++i)
 		{
 			if (players[i].IsCrafting)
 			{
-				anyCrafterCrafting = false;
+				noPlayerCrafting = false;
 				break;
 			}
 		}
-		fireStation.ToggleCraftingSlotArrows(anyCrafterCrafting);
+		fireStation.ToggleCraftingSlotArrows(noPlayerCrafting);
 
 	}
 
@@ -447,7 +446,7 @@ public class GameLogic : MonoBehaviour
 
 	public void OnTrapClosed(Trap trap)
     {
-		var trapRange = trap.GetComponent<BoxCollider2D>().bounds.center;
+		var trapCenter = trap.GetComponent<BoxCollider2D>().bounds.center;
 		// The test compares a centre-to-centre distance in any direction against the sprite's
 		// half-width.
 		var trapEffectiveXRange = trap.GetComponent<SpriteRenderer>().bounds.extents.x;
@@ -455,8 +454,8 @@ public class GameLogic : MonoBehaviour
 		var enemies = enemyContainer.GetComponentsInChildren<Enemy>().Where(e => (e.IsAlive() && e.GetCurrentState() == Enemy.EnemyState.Attacking)).ToArray();
 		foreach (var enemy in enemies)
         {
-			var factor = (trapRange - enemy.GetComponent<BoxCollider2D>().bounds.center).magnitude;
-			if (factor <= trapEffectiveXRange)
+			var distance = (trapCenter - enemy.GetComponent<BoxCollider2D>().bounds.center).magnitude;
+			if (distance <= trapEffectiveXRange)
 			{
 				enemy.KillByTrap();
 				var newPos = enemy.transform.position;

@@ -45,11 +45,11 @@ public class MuttiEnemy : Enemy {
 		} else { // Corpse
 			// Time left before the corpse is removed; during the last half second alpha fades from
 			// 1 to 0, for example 0.25 s left gives alpha 0.5.
-			float corpseDuration = this.deathTimestamp + this.removeCorpseAfter - Time.time;
-			if (corpseDuration <= 0) {
+			float corpseTimeLeft = this.deathTimestamp + this.removeCorpseAfter - Time.time;
+			if (corpseTimeLeft <= 0) {
 				Destroy(this.gameObject);
-			} else if (corpseDuration <= 0.5f) {
-				this.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, corpseDuration * 2.0f);
+			} else if (corpseTimeLeft <= 0.5f) {
+				this.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, corpseTimeLeft * 2.0f);
 			}
 		}
     }
@@ -87,8 +87,8 @@ public class MuttiEnemy : Enemy {
                 {
                     // spawnSfx must not be empty when an audio source exists, or this index is out
                     // of range.
-                    int random = Random.Range(0, spawnSfx.Length);
-                    this.audiosource.clip = spawnSfx[random];
+                    int index = Random.Range(0, spawnSfx.Length);
+                    this.audiosource.clip = spawnSfx[index];
                     this.audiosource.Play();
                 }
 
