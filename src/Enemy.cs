@@ -504,7 +504,7 @@ public abstract class Enemy : DynamicGameObjectBase
         Debug.Log("Finished climbing");
 
         // Notify tree that enemy arrived, so it can start burning soon
-        this.targetTree.GetComponent<TreeObject>().OnEnemyArrived();
+        this.targetTree.OnEnemyArrived();
 
         currentState = EnemyState.SittingOnTree;        
 
@@ -550,7 +550,7 @@ public abstract class Enemy : DynamicGameObjectBase
         }
         
        
-    if (!IsAlive())
+        if (!IsAlive())
         {
             OnDeath();
 

@@ -85,7 +85,7 @@ public class GameLogic : MonoBehaviour
 					// Each obstacle rectangle is grown by safeZoneAroundBuildings in total, half
 					// on every side; for example, a 2 by 2 box with a margin of 1 becomes 3 by 3,
 					// offset by 0.5 each way.
-					var rect = new Rect((Vector2)(currentCollider.bounds.min + new Vector3(-safeZoneAroundBuildings / 2f, -safeZoneAroundBuildings / 2f, 0f)), currentCollider.bounds.size + new Vector3(safeZoneAroundBuildings, safeZoneAroundBuildings, 0f));
+					var rect = new Rect(currentCollider.bounds.min + new Vector3(-safeZoneAroundBuildings / 2f, -safeZoneAroundBuildings / 2f, 0f), currentCollider.bounds.size + new Vector3(safeZoneAroundBuildings, safeZoneAroundBuildings, 0f));
 					listOfObstacles.Add(rect);
 				}
 			}
@@ -341,7 +341,7 @@ public class GameLogic : MonoBehaviour
 				// barrel to zero at the radius; at half the radius each is half, with the particle
 				// count rounded.
 				var factor = Mathf.Lerp(barrel.explosionShockwaveMaxForce, 0f, magnitude / barrel.explosionShockwaveRadius);
-				enemy.GetComponent<Rigidbody2D>().AddForce((Vector2)(diff.normalized * factor), ForceMode2D.Impulse);
+				enemy.GetComponent<Rigidbody2D>().AddForce(diff.normalized * factor, ForceMode2D.Impulse);
 
 				var damage = Mathf.Lerp(barrel.explosionMaxDamageOnEnemies, 0f, magnitude / barrel.explosionShockwaveRadius);
 				var numOfParticlesToBeSpawned = Mathf.RoundToInt(Mathf.Lerp(barrel.explosionMaxNumberOfFlameParticles, 0f, magnitude / barrel.explosionShockwaveRadius));
@@ -356,15 +356,14 @@ public class GameLogic : MonoBehaviour
 			}
 		}
 
-		var globalPlayers = players;
-		foreach (var player in globalPlayers)
+		foreach (var player in players)
 		{
 			var diff = player.transform.position - barrel.transform.position;
 			var magnitude = diff.magnitude;
 			if (magnitude <= barrel.explosionShockwaveRadius)
 			{
 				var factor = Mathf.Lerp(barrel.explosionShockwaveMaxForce, 0f, magnitude / barrel.explosionShockwaveRadius);
-				player.GetComponent<Rigidbody2D>().AddForce((Vector2)(diff.normalized * factor), ForceMode2D.Impulse);
+				player.GetComponent<Rigidbody2D>().AddForce(diff.normalized * factor, ForceMode2D.Impulse);
 			}
 		}
 
@@ -377,7 +376,7 @@ public class GameLogic : MonoBehaviour
 			if (magnitude <= barrel.explosionShockwaveRadius)
 			{
 				var factor = Mathf.Lerp(barrel.explosionShockwaveMaxForce, 0f, magnitude / barrel.explosionShockwaveRadius);
-				otherBarrel.GetComponent<Rigidbody2D>().AddForce((Vector2)(diff.normalized * factor), ForceMode2D.Impulse);
+				otherBarrel.GetComponent<Rigidbody2D>().AddForce(diff.normalized * factor, ForceMode2D.Impulse);
 
 				var damage = Mathf.Lerp(barrel.explosionMaxDamageOnBarrels, 0f, magnitude / barrel.explosionShockwaveRadius);
 				var numOfParticlesToBeSpawned = Mathf.RoundToInt(Mathf.Lerp(barrel.explosionMaxNumberOfFlameParticles, 0f, magnitude / barrel.explosionShockwaveRadius));
@@ -415,19 +414,18 @@ public class GameLogic : MonoBehaviour
 			if (magnitude <= enemy.explosionShockwaveRadius)
 			{
 				var factor = Mathf.Lerp(enemy.explosionShockwaveMaxForce, 0f, magnitude / enemy.explosionShockwaveRadius);
-				otherEnemy.GetComponent<Rigidbody2D>().AddForce((Vector2)(diff.normalized * factor), ForceMode2D.Impulse);
+				otherEnemy.GetComponent<Rigidbody2D>().AddForce(diff.normalized * factor, ForceMode2D.Impulse);
 			}
 		}
 
-		var globalPlayers = players;
-		foreach (var player in globalPlayers)
+		foreach (var player in players)
 		{
 			var diff = player.transform.position - enemy.transform.position;
 			var magnitude = diff.magnitude;
 			if (magnitude <= enemy.explosionShockwaveRadius)
 			{
 				var factor = Mathf.Lerp(enemy.explosionShockwaveMaxForce, 0f, magnitude / enemy.explosionShockwaveRadius);
-				player.GetComponent<Rigidbody2D>().AddForce((Vector2)(diff.normalized * factor), ForceMode2D.Impulse);
+				player.GetComponent<Rigidbody2D>().AddForce(diff.normalized * factor, ForceMode2D.Impulse);
 			}
 		}
 
@@ -439,7 +437,7 @@ public class GameLogic : MonoBehaviour
 			if (magnitude <= enemy.explosionShockwaveRadius)
 			{
 				var factor = Mathf.Lerp(enemy.explosionShockwaveMaxForce, 0f, magnitude / enemy.explosionShockwaveRadius);
-				barrel.GetComponent<Rigidbody2D>().AddForce((Vector2)(diff.normalized * factor), ForceMode2D.Impulse);
+				barrel.GetComponent<Rigidbody2D>().AddForce(diff.normalized * factor, ForceMode2D.Impulse);
 			}
 		}
 	}

@@ -42,7 +42,7 @@ public class GameOverLogic : MonoBehaviour {
 		}
 		
 		// Navigate the user to the MainMenu
-		SceneManager. LoadSceneAsync("MainMenu");
+		SceneManager.LoadSceneAsync("MainMenu");
 	}
 
 	void Awake()
