@@ -242,7 +242,7 @@ public abstract class Enemy : DynamicGameObjectBase
         angle += Mathf.PingPong(Time.time * walkingDirectionDeviationSpeed, walkingDirectionDeviation) * 2f - walkingDirectionDeviation;
 
         // Calculate new movement vector
-        direction = new Vector2(Mathf.Cos((Mathf.PI / 180f) * angle), Mathf.Sin((Mathf.PI / 180f) * angle));
+        direction = new Vector2(Mathf.Cos(Mathf.Deg2Rad * angle), Mathf.Sin(Mathf.Deg2Rad * angle));
 
         // Force is scaled by deltaTime and by the per-enemy speed percentage, so 80 applies 0.8 of
         // forceMultiplier.

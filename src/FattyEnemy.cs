@@ -177,7 +177,7 @@ public class FattyEnemy : Enemy
                 angle += Mathf.PingPong(Time.time * walkingDirectionDeviationSpeed, walkingDirectionDeviation) * 2f - walkingDirectionDeviation;
 
                 // Calculate new movement vector
-                direction = new Vector2(Mathf.Cos((Mathf.PI / 180f) * angle), Mathf.Sin((Mathf.PI / 180f) * angle));
+                direction = new Vector2(Mathf.Cos(Mathf.Deg2Rad * angle), Mathf.Sin(Mathf.Deg2Rad * angle));
 
                 var velocity = direction * forceMultiplier * (walkingSpeedPercentage / 100f) * Time.deltaTime;
 

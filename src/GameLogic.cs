@@ -24,7 +24,7 @@ public class GameLogic : MonoBehaviour
 	GameObject enemyContainer;
 	GameObject barrelContainer;
 	public PathFinder pathFinder;
-	Player[] players = new Player[2];
+	Player[] players = new Player[StaticData.numOfPlayers];
 	enum GameStates
 	{
 		Fighting,
@@ -39,7 +39,7 @@ public class GameLogic : MonoBehaviour
 
 	GameStates currentState;
 
-	int[] killCount = new int[2];
+	int[] killCount = new int[StaticData.numOfPlayers];
 	int currentScore;
 	int currentWaveNumber;
 
@@ -137,7 +137,7 @@ public class GameLogic : MonoBehaviour
 
 	void StartFirstWave()
 	{
-		for (var i = 0; i < 2; ++i)
+		for (var i = 0; i < StaticData.numOfPlayers; ++i)
 		{
 			killCount[i] = 0;
 			hud.UpdateKillCount(killCount[i], i);

@@ -10,8 +10,8 @@ using UnityEngine.SceneManagement;
 // This class is also reponsible for updating the high score list once a new one is set.
 public class GameOverLogic : MonoBehaviour {
 
-	private GameObject[] playerNameContainers = new GameObject[2];
-	private InputField[] playerNames          = new InputField[2];
+	private GameObject[] playerNameContainers = new GameObject[StaticData.numOfPlayers];
+	private InputField[] playerNames          = new InputField[StaticData.numOfPlayers];
 	private GameObject   newHighScoreTexts;
 	private GameObject   textEnterName;
 	private Text         textScore;
@@ -31,7 +31,7 @@ public class GameOverLogic : MonoBehaviour {
 	{
 		// During the Start() method, the hsIndex will be set to a valid index
 		// when the User got a new high Score
-		if(hsIndex >= 0 && hsIndex < 8)
+		if(hsIndex >= 0 && hsIndex < StaticData.numOfHighScoreEntries)
 		{
 			// Renew the scores and save them
 			StaticData.highScores.entries[hsIndex].p0name = playerNames[0].text;
@@ -48,7 +48,7 @@ public class GameOverLogic : MonoBehaviour {
 	void Awake()
 	{
 		// Get the reference to the values that define the player names.
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < StaticData.numOfPlayers; i++)
 		{
 			// Both containers are hidden together when no high score was set, so index i must
 			// match the input field of the same player.
@@ -85,7 +85,7 @@ public class GameOverLogic : MonoBehaviour {
 		hsIndex = -1;
 		// The first entry whose score is less than or equal to the new score wins, so ties rank
 		// the new score above the old one; the list is assumed sorted from highest to lowest.
-		for (int i = 0; (i < 8) && (hsIndex == -1); i++)
+		for (int i = 0; (i < StaticData.numOfHighScoreEntries) && (hsIndex == -1); i++)
 		{
 			if (score >= StaticData.highScores.entries[i].score)
 			{
@@ -98,7 +98,7 @@ public class GameOverLogic : MonoBehaviour {
 		{
 			// Shifts entries down from the bottom so that nothing is overwritten before it is
 			// copied; the old eighth entry is dropped.
-			for (int i = 7; i > hsIndex; i--)
+			for (int i = StaticData.numOfHighScoreEntries - 1; i > hsIndex; i--)
 			{
 				StaticData.highScores.entries[i] = StaticData.highScores.entries[i - 1];
 			}
@@ -118,7 +118,7 @@ public class GameOverLogic : MonoBehaviour {
 			// This is the case where the user did not got a new high score
 			textEnterName.SetActive(false);
 			newHighScoreTexts.SetActive(false);
-			for (int i = 0; i < 2; i++)
+			for (int i = 0; i < StaticData.numOfPlayers; i++)
 			{
 				playerNameContainers[i].SetActive(false);
 			}

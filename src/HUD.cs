@@ -8,7 +8,7 @@ public class HUD : MonoBehaviour {
 	// and etc...
 	// Also, this class can update other aspects in terms of UI, like the countdown to the next wave.
 
-	private Image[]  fuelNeedles = new Image[2];
+	private Image[]  fuelNeedles = new Image[StaticData.numOfPlayers];
     public float     fuelNeedleRotationMin;
     public float     fuelNeedleRotationMax;
 	private Text     scoreCounterText;
@@ -20,7 +20,7 @@ public class HUD : MonoBehaviour {
 	private float    scoreInterpolationStartTimestamp;
 	private float    scoreInterpolationEndTimestamp;
 
-	private Text[]   killCountTexts = new Text[2];
+	private Text[]   killCountTexts = new Text[StaticData.numOfPlayers];
 
 	private Image    craftingCounterPanel;
 	private Text     craftingCounterText;
@@ -29,7 +29,7 @@ public class HUD : MonoBehaviour {
 	void Awake()
 	{
 		// Get the members reference to the objects in the scene...
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < StaticData.numOfPlayers; i++)
 		{
 			fuelNeedles[i]    = GameObject.Find("fuel_meter_needle_" + i).GetComponent<Image>();
 			killCountTexts[i] = GameObject.Find("player_killcount_" + i).GetComponent<Text>();

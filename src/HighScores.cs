@@ -5,7 +5,8 @@ using System;
 public class HighScores
 {
 	/// <summary>
-	/// Code elsewhere indexes 0 to 7 directly, so the array must hold exactly eight entries.
+	/// Code elsewhere reads StaticData.numOfHighScoreEntries entries without checking the length,
+	/// so the array must hold that many.
 	/// </summary>
-	public HighScoreEntry[] entries = new HighScoreEntry[8]; // Eight top high scorers
+	public HighScoreEntry[] entries = new HighScoreEntry[StaticData.numOfHighScoreEntries]; // Eight top high scorers
 }

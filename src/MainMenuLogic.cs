@@ -10,10 +10,10 @@ public class MainMenuLogic : MonoBehaviour {
 
 	private int numberOfJoysticks;
 	private ControlProfiles firstJoystick;
-	private GameObject[] btnGamepad   = new GameObject[2];
-	private GameObject[] btnKeyboard  = new GameObject[2];
-	private GameObject[] imgGamepad   = new GameObject[2];
-	private GameObject[] imgKeyboard  = new GameObject[2];
+	private GameObject[] btnGamepad   = new GameObject[StaticData.numOfPlayers];
+	private GameObject[] btnKeyboard  = new GameObject[StaticData.numOfPlayers];
+	private GameObject[] imgGamepad   = new GameObject[StaticData.numOfPlayers];
+	private GameObject[] imgKeyboard  = new GameObject[StaticData.numOfPlayers];
 	private Color[] colors = new Color[2] { Color.red, Color.yellow };
 	private Text highScoresNames;
 	private Text highScoresNumbers;
@@ -24,7 +24,7 @@ public class MainMenuLogic : MonoBehaviour {
         numberOfJoysticks = GetNumberOfJoysticks();
         firstJoystick = GetFirstJoystick();
 
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < StaticData.numOfPlayers; i++)
 		{
 			btnGamepad[i]  = GameObject.Find("btn_set_control_gamepad_" + i);
 			btnKeyboard[i] = GameObject.Find("btn_set_control_keyboard_" + i);
@@ -49,7 +49,7 @@ public class MainMenuLogic : MonoBehaviour {
         if (numberOfJoysticks == 0)
         {
             // Disable all gamepad buttons to avoid users to select an unexistent controller
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < StaticData.numOfPlayers; i++)
             {
                 btnGamepad[i].GetComponent<Button>().interactable = false;
             }
@@ -96,7 +96,7 @@ public class MainMenuLogic : MonoBehaviour {
         highScoresNames.text = string.Empty;
         highScoresNumbers.text = string.Empty;
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < StaticData.numOfHighScoreEntries; i++)
         {
             HighScoreEntry hse = StaticData.highScores.entries[i];
             // Missing or empty names show as "???" in the list.
@@ -193,7 +193,7 @@ public class MainMenuLogic : MonoBehaviour {
         string[] joysticks = Input.GetJoystickNames();
 
         // Only the first two slots are counted, so the result is always between 0 and 2.
-        for (int i = 0; i < 0 + 2 && i < joysticks.Length; i++)
+        for (int i = 0; i < StaticData.numOfPlayers && i < joysticks.Length; i++)
         {
             // Entries whose name is empty or a single character are not counted as a connected
             // joystick.
